@@ -33,6 +33,9 @@ namespace Utilities.Security
                 // String aus dem Byte-Array erzeugen
                 string unprotectedStr = utf8.GetString(protectedByteArray);
 
+                // Byte-Array wieder im Speicher schützen
+                ProtectedMemory.Protect(protectedByteArray, MemoryProtectionScope.SameProcess);
+
                 // unerwünschte Zeichen entferen
                 unprotectedStr = unprotectedStr.Substring(0, Math.Min(Math.Max(originalStringLength, 0), unprotectedStr.Length));
 
@@ -105,8 +108,6 @@ namespace Utilities.Security
             // Alle Generationen 1 räumen
             GC.Collect(1, GCCollectionMode.Forced);
 
-            // Leaves protectedByteArray in its unprotected state; the caller must protect it again
-            // if the value has to stay encrypted.
             return hashValue;
         }
     }

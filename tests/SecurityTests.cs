@@ -10,13 +10,14 @@ namespace Utilities.Security.Tests
     public class EnergieHashTests
     {
         [Fact]
-        public void HashKeyValue_HashesProtectedKeyWithoutPadding()
+        public void HashKeyValue_HashesProtectedKeyWithoutPaddingOnEveryCall()
         {
             byte[] key = new byte[16];
             Encoding.ASCII.GetBytes("abc", 0, 3, key, 0);
             ProtectedMemory.Protect(key, MemoryProtectionScope.SameProcess);
 
             const string sha256OfAbc = "BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD";
+            Assert.Equal(sha256OfAbc, EnergieHash.HashKeyValue(ref key, 3));
             Assert.Equal(sha256OfAbc, EnergieHash.HashKeyValue(ref key, 3));
         }
 
