@@ -73,9 +73,11 @@ namespace Utilities.Security
                         }
                         catch (IOException exc)
                         {
-                            // Only IOException is caught; other failures such as a missing
-                            // permission or an invalid path reach the caller.
+                            // Only IOException is caught and passed on with the file name; other
+                            // failures such as a missing permission or an invalid path reach the
+                            // caller as they are.
                             serr = string.Format(serr, sFileToHash, exc.Message);
+                            throw new IOException(serr, exc);
                         }
                         finally
                         {
@@ -100,6 +102,7 @@ namespace Utilities.Security
                         catch (IOException exc)
                         {
                             serr = string.Format(serr, sFileToHash, exc.Message);
+                            throw new IOException(serr, exc);
                         }
                         finally
                         {
@@ -121,6 +124,7 @@ namespace Utilities.Security
                         catch (IOException exc)
                         {
                             serr = string.Format(serr, sFileToHash, exc.Message);
+                            throw new IOException(serr, exc);
                         }
                         finally
                         {
@@ -142,6 +146,7 @@ namespace Utilities.Security
                         catch (IOException exc)
                         {
                             serr = string.Format(serr, sFileToHash, exc.Message);
+                            throw new IOException(serr, exc);
                         }
                         finally
                         {
@@ -164,6 +169,7 @@ namespace Utilities.Security
                         catch (IOException exc)
                         {
                             serr = string.Format(serr, sFileToHash, exc.Message);
+                            throw new IOException(serr, exc);
                         }
                         finally
                         {

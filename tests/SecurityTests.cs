@@ -54,10 +54,12 @@ namespace Utilities.Security.Tests
         }
 
         [Fact]
-        public void OSComputeHashFromFile_MissingFile_LeavesHashEmpty()
+        public void OSComputeHashFromFile_MissingFile_ThrowsAndLeavesHashEmpty()
         {
             string sHash = "alter Wert";
-            OSHash.OSComputeHashFromFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), OSHash.HashAlgorithm.SHA256, ref sHash);
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            IOException exc = Assert.Throws<IOException>(() => OSHash.OSComputeHashFromFile(file, OSHash.HashAlgorithm.SHA256, ref sHash));
+            Assert.Contains(file, exc.Message);
             Assert.Equal(string.Empty, sHash);
         }
 
